@@ -33,7 +33,7 @@ namespace LogHelper
             if (!string.IsNullOrEmpty(pConfigFolderPath) && !string.IsNullOrWhiteSpace(pConfigFolderPath))
             {
                 _configFolderPath = pConfigFolderPath;
-                LogManager.Configuration = new XmlLoggingConfiguration(_configFolderPath, false);
+                LogManager.Configuration = new XmlLoggingConfiguration(Path.Combine(_configFolderPath, "NLog.config"), false);
             }
             InitializeVariables();
         }
