@@ -11,6 +11,7 @@ using System.Data.SqlClient;
 using System.Data;
 using System.Diagnostics;
 using System.Threading;
+using System.ComponentModel;
 
 namespace backup_database
 {
@@ -21,6 +22,7 @@ namespace backup_database
         private string _multiUserFile;
         private string _backupFolder;
         private string _tempBackupFolder;
+        private string _mySqlDumpExe = "mysqldump.exe";
 
         public event EventHandler<ProgressEventArgs> Progress;
         public event EventHandler<MySQLDumpLocationEventArgs> LocateMySQLDump;
@@ -37,6 +39,7 @@ namespace backup_database
 
         public void StartBackup(string pBackupFolder)
         {
+            IsServerInstall();
             _backupFolder = pBackupFolder;
             _tempBackupFolder = "C:\\Temp";
             
@@ -203,8 +206,6 @@ namespace backup_database
             string credentials = string.Format(" --user {0} --password={1} --host={2} --port={3} ", QuoteArgument(pDbInfo.UserName), QuoteArgument(pDbInfo.Password), QuoteArgument(pDbInfo.Location), pDbInfo.Port);
             string backupFile = string.Format("{0}\\{1}({2}).zip", pBackupFolder, pDbInfo.Name, DateTime.Now.ToString("dd-MMM-yyyy HH.mm.ss"));
 
-            string mySqlDumpExe = "mysqldump.exe";
-
             ProcessStartInfo processStartInfo = new ProcessStartInfo
             {
                 UseShellExecute = false,
@@ -212,7 +213,7 @@ namespace backup_database
                 RedirectStandardInput = false,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
-                FileName = mySqlDumpExe
+                FileName = _mySqlDumpExe
             };
 
             string localBackupFile = string.Format("{0}\\{1}({2}).sql", _tempBackupFolder, pDbInfo.Name, DateTime.Now.ToString("dd-MMM-yyyy-HH.mm.ss"));
@@ -222,7 +223,7 @@ namespace backup_database
             processStartInfo.Arguments = arguments;
 
             LogProgress(string.Format("Creating backup of {0}...", pDbInfo.Name));
-            var process = Process.Start(processStartInfo);
+            var process = StartMySqlDump(processStartInfo);
             string stdoutx = process.StandardOutput.ReadToEnd();
             string stderrx = process.StandardError.ReadToEnd();
 
@@ -270,7 +271,7 @@ namespace backup_database
             processStartInfo.Arguments = arguments;
 
             LogProgress(string.Format("Creating backup of {0}_cache...", pDbInfo.Name));
-            process = Process.Start(processStartInfo);
+            process = StartMySqlDump(processStartInfo);
             stdoutx = process.StandardOutput.ReadToEnd();
             stderrx = process.StandardError.ReadToEnd();
             process.WaitForExit(30000);
@@ -308,6 +309,26 @@ namespace backup_database
                     LogProgress(ex.Message);
                     LogProgress(ex.StackTrace);
                 }
+            }
+        }
+
+        private Process StartMySqlDump(ProcessStartInfo pStartInfo)
+        {
+            try
+            {
+                return Process.Start(pStartInfo);
+            }
+            catch (Win32Exception)
+            {
+                MySQLDumpLocationEventArgs args = new MySQLDumpLocationEventArgs();
+                if (LocateMySQLDump != null)
+                    LocateMySQLDump(null, args);
+                if (args.Cancel)
+                    throw new Exception("mysqldump.exe is required to create backup of MySQL based databases");
+
+                _mySqlDumpExe = args.MySQLDumpPath;
+                pStartInfo.FileName = _mySqlDumpExe;
+                return Process.Start(pStartInfo);
             }
         }
 
