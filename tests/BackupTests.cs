@@ -42,7 +42,7 @@ public class BackupTests
 
     private static string RunSilentOnTestDb(string pPath, string pWorkFolder = null)
     {
-        TestDb.MainInfo();
+        TestDb.MainInfo(); // creates the test databases
         File.WriteAllLines(MultiUserFile, new[] { "DBType=2", "DBName=" + TestDb.Main, "DBLocation=127.0.0.1", "DBUserName=backup",
             "DBPassword=" + TestDb.StoredPassword("backup"), "DBServerPort=3306" });
         try

@@ -36,20 +36,22 @@ namespace Renrato.Crypto
 
         public virtual void Decrypt(Stream poSrcStream, Stream poTrgStream)
         {
-            byte[] data = new byte[poSrcStream.Length];
-            poSrcStream.Position = 0L;
-            poSrcStream.Read(data, 0, data.Length);
-            byte[] result = StringToByte(Decrypt(data));
+            byte[] result = StringToByte(Decrypt(ReadAll(poSrcStream)));
             poTrgStream.Write(result, 0, result.Length);
         }
 
         public virtual void Encrypt(Stream poSrcStream, Stream poTrgStream)
         {
-            byte[] data = new byte[poSrcStream.Length];
-            poSrcStream.Position = 0L;
-            poSrcStream.Read(data, 0, data.Length);
-            byte[] result = Encrypt(ByteToString(data));
+            byte[] result = Encrypt(ByteToString(ReadAll(poSrcStream)));
             poTrgStream.Write(result, 0, result.Length);
+        }
+
+        private static byte[] ReadAll(Stream poStream)
+        {
+            byte[] data = new byte[poStream.Length];
+            poStream.Position = 0L;
+            poStream.Read(data, 0, data.Length);
+            return data;
         }
 
         protected byte[] StringToByte(string psValue)
