@@ -40,10 +40,10 @@ public class BackupTests
         return File.ReadAllText(log);
     }
 
-    private static string RunSilentOnTestDb(string pPath, string pWorkFolder = null)
+    private static string RunSilentOnTestDb(string pPath, string pWorkFolder = null, string pMainDb = TestDb.Main)
     {
         TestDb.MainInfo(); // creates the test databases
-        File.WriteAllLines(MultiUserFile, new[] { "DBType=2", "DBName=" + TestDb.Main, "DBLocation=127.0.0.1", "DBUserName=backup",
+        File.WriteAllLines(MultiUserFile, new[] { "DBType=2", "DBName=" + pMainDb, "DBLocation=127.0.0.1", "DBUserName=backup",
             "DBPassword=" + TestDb.StoredPassword("backup"), "DBServerPort=3306" });
         try
         {
@@ -78,6 +78,20 @@ public class BackupTests
         Assert.Contains("USE `backup_test_cache`;", Dumps(folder, TestDb.Main));
         Assert.Contains("USE `backup_test_data`;", Dumps(folder, TestDb.Data));
         Assert.Single(Directory.GetFiles(folder, "multi-user.gdx", SearchOption.AllDirectories));
+    }
+
+    [Fact]
+    public void SilentBackupZipsAnAccessDataDbWithItsCache()
+    {
+        // <DBLocation>\<DBName> and its _cache beside it, one name each under Mono
+        string mdb = TestDb.AccessFolder + "\\node-adodb.mdb", cache = TestDb.AccessFolder + "\\node-adodb_cache";
+        File.Copy(Path.Combine(TestDb.Root, "tests/bin/node-adodb.mdb"), mdb, true);
+        File.WriteAllText(cache, "cache");
+        string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+        string log = RunSilentOnTestDb(TestDb.Root + "/stubs:" + SystemPath, folder, TestDb.AccessMain);
+
+        Assert.Contains("Backup completed", log);
+        Assert.Equal(Encoding.UTF8.GetString(File.ReadAllBytes(mdb)) + "cache", Dumps(folder, "node-adodb.mdb"));
     }
 
     [Fact]

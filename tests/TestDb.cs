@@ -7,7 +7,9 @@ using RENRATO.Helpers;
 // The test databases on the MariaDB that .ci/run starts, with the login it creates
 static class TestDb
 {
-    public const string Main = "backup_test", Data = "backup_test_data", One = "backup_test_one";
+    public const string Main = "backup_test", Data = "backup_test_data", One = "backup_test_one", AccessMain = "backup_test_access";
+    // the DBLocation of the Access Data DB in AccessMain's DBList
+    public static readonly string AccessFolder = Path.Combine(Path.GetTempPath(), AccessMain);
     public static readonly string Root = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(TestDb).Assembly.Location), "../../../.."));
     private static readonly Lazy<bool> _created = new Lazy<bool>(Create);
 
@@ -29,16 +31,20 @@ static class TestDb
         using (OdbcConnection connection = new OdbcConnection("Driver={MySQL ODBC 5.3 Unicode Driver};Server=127.0.0.1;Port=3306;Uid=backup;Pwd=backup"))
         {
             connection.Open();
-            foreach (string db in new[] { Main, Main + "_cache", Data })
+            foreach (string db in new[] { Main, Main + "_cache", Data, AccessMain, AccessMain + "_cache" })
             {
                 Execute(connection, "DROP DATABASE IF EXISTS " + db);
                 Execute(connection, "CREATE DATABASE " + db);
             }
+            string dbList = File.ReadAllText(Path.Combine(Root, "002_backupdatabase/src/Renrato/Helpers/DBList.sql"));
             Execute(connection, "USE " + Main);
-            Execute(connection, File.ReadAllText(Path.Combine(Root, "002_backupdatabase/src/Renrato/Helpers/DBList.sql")));
+            Execute(connection, dbList);
             string insert = "INSERT INTO DBList VALUES (?, 2, ?, '127.0.0.1', ?, ?, 'backup', ?, '3306', ?, ?)";
             Execute(connection, insert, 1, One, "Main DB", DBNull.Value, StoredPassword("backup"), DBNull.Value, DBNull.Value);
             Execute(connection, insert, 2, Data, "Data DB", "Invoices", StoredPassword("backup"), 0, 0);
+            Execute(connection, "USE " + AccessMain);
+            Execute(connection, dbList);
+            Execute(connection, "INSERT INTO DBList (DBListID, DBType, DBName, DBLocation, DisplayName) VALUES (2, 0, 'node-adodb.mdb', ?, 'Access DB')", AccessFolder);
         }
         return true;
     }
