@@ -25,10 +25,15 @@ public class BackupTests
         get { return string.Format("{0}\\RENRATO\\{1}\\multi-user.gdx", Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), Family.Value); }
     }
 
+    private static string NewFolder()
+    {
+        return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+    }
+
     // runs the built exe as the README does, in a new working folder, and returns its log
     private static string RunSilent(string pPath, string pWorkFolder = null)
     {
-        pWorkFolder = pWorkFolder ?? Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+        pWorkFolder = pWorkFolder ?? NewFolder();
         string log = Path.Combine(Bin, "backup_database.log");
         File.Delete(log);
         ProcessStartInfo info = new ProcessStartInfo("mono", string.Format("\"{0}\" /silent \"/backupfolder={1}/out\"", Path.Combine(Bin, "backup_database.exe"), pWorkFolder));
@@ -69,7 +74,7 @@ public class BackupTests
     [Fact]
     public void SilentBackupZipsTheMainAndDataDbs()
     {
-        string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+        string folder = NewFolder();
         string log = RunSilentOnTestDb(TestDb.Root + "/stubs:" + SystemPath, folder);
 
         Assert.Contains("Backup completed", log);
@@ -87,7 +92,7 @@ public class BackupTests
         string mdb = TestDb.AccessFolder + "\\node-adodb.mdb", cache = TestDb.AccessFolder + "\\node-adodb_cache";
         File.Copy(Path.Combine(TestDb.Root, "tests/bin/node-adodb.mdb"), mdb, true);
         File.WriteAllText(cache, "cache");
-        string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+        string folder = NewFolder();
         string log = RunSilentOnTestDb(TestDb.Root + "/stubs:" + SystemPath, folder, TestDb.AccessMain);
 
         Assert.Contains("Backup completed", log);
