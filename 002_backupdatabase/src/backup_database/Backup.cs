@@ -163,6 +163,8 @@ namespace backup_database
                             LogProgress("SUCCESS");
                             DeleteFile(localBackupFile);
                         }
+                        else
+                            throw new Exception(string.Format("Could not find the backup file {0} on this machine: SQL Server writes it on its own machine", localBackupFile));
 
 
                         LogProgress(string.Format("Creating backup of {0}_cache...", pDbInfo.Name));
