@@ -81,6 +81,7 @@ namespace backup_database {
                     if (Program._services[lsService] != System.ServiceProcess.ServiceControllerStatus.Paused &&
                         Program._services[lsService] == System.ServiceProcess.ServiceControllerStatus.Stopped) {
                         AppHelper.StartService(lsService, 180);
+                        Program._services[lsService] = System.ServiceProcess.ServiceControllerStatus.Running;
                     }
                 }
             }
