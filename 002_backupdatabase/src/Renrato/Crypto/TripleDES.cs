@@ -114,6 +114,7 @@ namespace Renrato.Crypto
             {
                 provider.KeySize = piKeysize;
                 provider.BlockSize = piBlockSize;
+                provider.Mode = Mode;
                 provider.Key = poKey;
                 provider.IV = poIV;
                 provider.Padding = pePadding;
@@ -146,6 +147,7 @@ namespace Renrato.Crypto
             {
                 provider.KeySize = piKeysize;
                 provider.BlockSize = piBlockSize;
+                provider.Mode = Mode;
                 provider.Key = poKey;
                 provider.IV = poIV;
                 provider.Padding = pePadding;
@@ -377,6 +379,7 @@ namespace Renrato.Crypto
             {
                 provider.KeySize = piKeysize;
                 provider.BlockSize = piBlockSize;
+                provider.Mode = Mode;
                 provider.Key = poKey;
                 provider.IV = poIV;
                 provider.Padding = pePadding;
@@ -409,6 +412,7 @@ namespace Renrato.Crypto
             {
                 provider.KeySize = piKeysize;
                 provider.BlockSize = piBlockSize;
+                provider.Mode = Mode;
                 provider.Key = poKey;
                 provider.IV = poIV;
                 provider.Padding = pePadding;
