@@ -48,7 +48,7 @@ namespace backup_database {
             try {
                 _backupFolder = string.Format(@"{0}\Backup of {1} databases as on {2}", Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory),
                     Program._appFamily, DateTime.Now.ToString("dd MMM yyyy"));
-                Log(string.Format("Backup destination folder '{0}'", _backupFolder), nL);
+                Log("Backup destination folder '{0}'{1}", _backupFolder, nL);
                 if (!Directory.Exists(_backupFolder))
                     Directory.CreateDirectory(_backupFolder);
                 _backup = new Backup();
