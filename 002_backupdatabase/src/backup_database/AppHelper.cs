@@ -10,41 +10,45 @@ namespace backup_database
         
         public static void StartService(string pServiceName, int timeoutInSeconds = 180)
         {
-            ServiceController control = new ServiceController();
-            control.ServiceName = pServiceName;
-
-            if(control.Status == ServiceControllerStatus.Stopped)
+            using (ServiceController control = new ServiceController())
             {
-                if (ServiceStatusUpdate != null)
-                    ServiceStatusUpdate(null, new ServiceStatusEventArgs(pServiceName, ServiceStatusEventArgs.ServiceStatus.Starting));
+                control.ServiceName = pServiceName;
 
-                control.Start();
-                control.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 0, timeoutInSeconds));
-
-                if (control.Status == ServiceControllerStatus.Running)
+                if(control.Status == ServiceControllerStatus.Stopped)
+                {
                     if (ServiceStatusUpdate != null)
-                        ServiceStatusUpdate(null, new ServiceStatusEventArgs(pServiceName, ServiceStatusEventArgs.ServiceStatus.Success));
+                        ServiceStatusUpdate(null, new ServiceStatusEventArgs(pServiceName, ServiceStatusEventArgs.ServiceStatus.Starting));
 
+                    control.Start();
+                    control.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 0, timeoutInSeconds));
+
+                    if (control.Status == ServiceControllerStatus.Running)
+                        if (ServiceStatusUpdate != null)
+                            ServiceStatusUpdate(null, new ServiceStatusEventArgs(pServiceName, ServiceStatusEventArgs.ServiceStatus.Success));
+
+                }
             }
         }
 
         public static void StopService(string pServiceName, int timeoutInSeconds = 180)
         {
-            ServiceController control = new ServiceController();
-            control.ServiceName = pServiceName;
-
-            if (control.Status == ServiceControllerStatus.Running)
+            using (ServiceController control = new ServiceController())
             {
-                if (ServiceStatusUpdate != null)
-                    ServiceStatusUpdate(null, new ServiceStatusEventArgs(pServiceName, ServiceStatusEventArgs.ServiceStatus.Stopping));
+                control.ServiceName = pServiceName;
 
-                control.Stop();
-                control.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 0, timeoutInSeconds));
-
-                if (control.Status == ServiceControllerStatus.Stopped)
+                if (control.Status == ServiceControllerStatus.Running)
+                {
                     if (ServiceStatusUpdate != null)
-                        ServiceStatusUpdate(null, new ServiceStatusEventArgs(pServiceName, ServiceStatusEventArgs.ServiceStatus.Success));
+                        ServiceStatusUpdate(null, new ServiceStatusEventArgs(pServiceName, ServiceStatusEventArgs.ServiceStatus.Stopping));
 
+                    control.Stop();
+                    control.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 0, timeoutInSeconds));
+
+                    if (control.Status == ServiceControllerStatus.Stopped)
+                        if (ServiceStatusUpdate != null)
+                            ServiceStatusUpdate(null, new ServiceStatusEventArgs(pServiceName, ServiceStatusEventArgs.ServiceStatus.Success));
+
+                }
             }
         }
 

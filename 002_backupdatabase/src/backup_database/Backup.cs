@@ -241,6 +241,7 @@ namespace backup_database
                 LogProgress("Error Details:");
                 LogProgress(stderrx);
             }
+            process.Dispose();
 
             if (File.Exists(localBackupFile))
             {
@@ -289,6 +290,7 @@ namespace backup_database
                 LogProgress("Error Details:");
                 LogProgress(stderrx);
             }
+            process.Dispose();
 
             if (File.Exists(localBackupFile))
             {

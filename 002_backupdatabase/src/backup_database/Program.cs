@@ -209,11 +209,12 @@ namespace backup_database {
 
         private static ServiceControllerStatus GetServiceStatus(string pServiceName) {
             ServiceControllerStatus serviceStatus = System.ServiceProcess.ServiceControllerStatus.Paused;
-            System.ServiceProcess.ServiceController service = new System.ServiceProcess.ServiceController() {
+            using (System.ServiceProcess.ServiceController service = new System.ServiceProcess.ServiceController() {
                 ServiceName = pServiceName
-            };
-            if (service.Status == ServiceControllerStatus.Running) {
-                serviceStatus = service.Status;
+            }) {
+                if (service.Status == ServiceControllerStatus.Running) {
+                    serviceStatus = service.Status;
+                }
             }
             return serviceStatus;
         }

@@ -96,6 +96,7 @@ namespace backup_database {
                 Log(string.Format("{0}No Data DBs selected to be backed up", nL));
             } else
                 e.SelectedDBList = frmDb.SelectedDbList;
+            frmDb.Dispose();
         }
 
         private void _backup_LocateMySQLDump(object sender, MySQLDumpLocationEventArgs e) {
@@ -114,6 +115,7 @@ namespace backup_database {
                 e.MySQLDumpPath = ofd.FileName;
                 e.Cancel = false;
             }
+            ofd.Dispose();
         }
 
         private void _backup_Progress(object sender, ProgressEventArgs e) {
