@@ -226,8 +226,8 @@ namespace backup_database
 
             LogProgress(string.Format("Creating backup of {0}...", pDbInfo.Name));
             var process = StartMySqlDump(processStartInfo);
-            string stdoutx = process.StandardOutput.ReadToEnd();
-            string stderrx = process.StandardError.ReadToEnd();
+            string stdout = process.StandardOutput.ReadToEnd();
+            string stderr = process.StandardError.ReadToEnd();
 
             process.WaitForExit(30000);
             if (process.ExitCode == 0)
@@ -239,7 +239,7 @@ namespace backup_database
                 LogProgress("Failed");
                 LogProgress(string.Format("Error Code: {0}", process.ExitCode));
                 LogProgress("Error Details:");
-                LogProgress(stderrx);
+                LogProgress(stderr);
             }
             process.Dispose();
 
@@ -275,8 +275,8 @@ namespace backup_database
 
             LogProgress(string.Format("Creating backup of {0}_cache...", pDbInfo.Name));
             process = StartMySqlDump(processStartInfo);
-            stdoutx = process.StandardOutput.ReadToEnd();
-            stderrx = process.StandardError.ReadToEnd();
+            stdout = process.StandardOutput.ReadToEnd();
+            stderr = process.StandardError.ReadToEnd();
             process.WaitForExit(30000);
 
             if (process.ExitCode == 0)
@@ -288,7 +288,7 @@ namespace backup_database
                 LogProgress("Failed");
                 LogProgress(string.Format("Error Code: {0}", process.ExitCode));
                 LogProgress("Error Details:");
-                LogProgress(stderrx);
+                LogProgress(stderr);
             }
             process.Dispose();
 

@@ -71,7 +71,6 @@ namespace backup_database {
             try {
                 AppHelper.ServiceStatusUpdate += AppHelper_ServiceStatusUpdate;
                 pBackupFolder = pBackupFolder.Replace("/backupfolder=", "");
-                string lsStatus = string.Empty;
                 string lsBackupFolder = string.Format(@"{0}\Backup of {1} databases as on {2}", pBackupFolder, _appFamily, DateTime.Now.ToString("dd MMM yyyy"));
                 Log(LogType.Info, null, null, string.Format("BackupFolder='{0}'", lsBackupFolder));
                 if (!Directory.Exists(lsBackupFolder))
@@ -222,9 +221,6 @@ namespace backup_database {
         #region Helper Methods
 
         private static Assembly CurrentDomain_AssemblyResolve(object sender, ResolveEventArgs args) {
-            AssemblyName assemblyName = new AssemblyName(args.Name);
-            string name = assemblyName.Name;
-
             if (args.Name.ToLower().StartsWith("nlog"))
                 return Assembly.LoadFile(GetProgramFilesFolder() + @"\RENRATO\Common\nlog.dll");
             return null;

@@ -82,13 +82,13 @@ namespace Renrato.Crypto
             }
         }
 
-        public override string Decrypt(byte[] psCryptoBuffer)
+        public override string Decrypt(byte[] poCryptoBuffer)
         {
             int keyBits = KeyLengthInBits;
             int blockBits = BlockSizeInBits;
             byte[] key = StringToByte(SecretKey, 0, keyBits);
             byte[] iv = StringToByte(InitVector, 0, blockBits);
-            return DecryptStringFromBytes(psCryptoBuffer, key, iv, keyBits, blockBits, PaddingMode);
+            return DecryptStringFromBytes(poCryptoBuffer, key, iv, keyBits, blockBits, PaddingMode);
         }
 
         public override byte[] Encrypt(string psRawString)
@@ -347,13 +347,13 @@ namespace Renrato.Crypto
             }
         }
 
-        public override string Decrypt(byte[] psCryptoBuffer)
+        public override string Decrypt(byte[] poCryptoBuffer)
         {
             int keyBits = KeyLengthInBits;
             int blockBits = BlockSizeInBits;
             byte[] key = StringToByte(SecretKey, 0, keyBits);
             byte[] iv = StringToByte(InitVector, 0, blockBits);
-            return DecryptStringFromBytes(psCryptoBuffer, key, iv, keyBits, blockBits, PaddingMode);
+            return DecryptStringFromBytes(poCryptoBuffer, key, iv, keyBits, blockBits, PaddingMode);
         }
 
         public override byte[] Encrypt(string psRawString)
