@@ -36,7 +36,7 @@ static class TestDb
                 Execute(connection, "DROP DATABASE IF EXISTS " + db);
                 Execute(connection, "CREATE DATABASE " + db);
             }
-            string dbList = File.ReadAllText(Path.Combine(Root, "002_backupdatabase/src/Renrato/Helpers/DBList.sql"));
+            string dbList = File.ReadAllText(Path.Combine(Root, "src/Renrato/Helpers/DBList.sql"));
             Execute(connection, "USE " + Main);
             Execute(connection, dbList);
             string insert = "INSERT INTO DBList VALUES (?, 2, ?, '127.0.0.1', ?, ?, 'backup', ?, '3306', ?, ?)";
